@@ -24,4 +24,16 @@ namespace Hyperbolic
             Object = obj;
         }
     }
+
+    /// <summary>
+    /// The sides of Collision as an enum; Top is also Blocks.Passable, the value of an empty cell.
+    /// </summary>
+    public enum CollisionSide
+    {
+        Free = Collision.NONE,
+        Top = Collision.TOP,
+        Bottom = Collision.BOTTOM,
+        Left = Collision.LEFT,
+        Right = Collision.RIGHT
+    }
 }

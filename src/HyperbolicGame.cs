@@ -29,7 +29,7 @@ namespace Hyperbolic
         public static float SizeRelation = Height / 900.0f;
         public static int DrawingTilesize = Tilesize;
 
-        public static string AppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Hyperbolic";
+        public static string AppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify) + "/Hyperbolic";
         public static string SavegamePath = AppDataDir + "/savegame.dat";
 
         /// <summary>
@@ -298,6 +298,7 @@ namespace Hyperbolic
             SoundEffects.Add("level_finished", Content.Load<SoundEffect>("Audio/SFX/level_finished"));
             SoundEffects.Add("powerup_collected", Content.Load<SoundEffect>("Audio/SFX/powerup_collected"));
             SoundEffects.Add("player_death", Content.Load<SoundEffect>("Audio/SFX/player_death"));
+            SoundEffects.Add("collect_star", Content.Load<SoundEffect>("Audio/SFX/collect_star"));
 
 
             // Load song

@@ -18,6 +18,12 @@ namespace Hyperbolic
 
         private const float INPUT_INTERVAL = 250;
 
+        public const int COLLISION_EMPTY = Collision.NONE;
+        public const int COLLISION_TOP = Collision.TOP;
+        public const int COLLISION_BOTTOM = Collision.BOTTOM;
+        public const int COLLISION_LEFT = Collision.LEFT;
+        public const int COLLISION_RIGHT = Collision.RIGHT;
+
         #endregion
         #region Fields
 
@@ -200,7 +206,7 @@ namespace Hyperbolic
             gfxEffects = new List<GFXEffect>();
             particleEffects = new List<ParticleEffect>();
 
-            SoundEffects = new Dictionary<string, SoundEffect>();
+            SoundEffects = game.SoundEffects;
 
             Random = new Random();
 
@@ -459,6 +465,7 @@ namespace Hyperbolic
 
             // load sprites
             LoadSprites();
+            ScantCoinsCollected = new bool[sprites.OfType<ScantCoin>().Count()];
 
             var paths = doc.GetElementsByTagName("path");
 
@@ -567,6 +574,13 @@ namespace Hyperbolic
                             fireInterval = int.Parse(fireIntervalNode.InnerText);
                         }
                         sprites.Add(new FireBlast(position, delay, isUpsideDown, fireInterval, this));
+                        break;
+                    case "Star":
+                        sprites.Add(new Star(position, this));
+                        break;
+                    case "ScantCoin":
+                        int coinIndex = int.Parse(node.ChildNodes[0].InnerText);
+                        sprites.Add(new ScantCoin(position, coinIndex, this));
                         break;
                 }
             }
