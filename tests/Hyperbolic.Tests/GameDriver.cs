@@ -28,6 +28,8 @@ public static class GameDriver
     {
         Press();
         HyperbolicGame game = new HyperbolicGame();
+        // One update of exactly one target step per frame, however slow the machine is.
+        game.MaxElapsedTime = game.TargetElapsedTime;
         UseSaveDir(saveDir ?? NewSaveDir());
         game.RunOneFrame();
         return game;
@@ -79,6 +81,15 @@ public static class GameDriver
     {
         game.Player.Position = new Vector2(sprite.Rect.Center.X - 52, sprite.Rect.Center.Y - 74);
         game.RunOneFrame();
+    }
+
+    /// <summary>Loads a level the way the level selection does, without waiting for its title card.</summary>
+    public static Level Open(this HyperbolicGame game, string levelID)
+    {
+        game.CurrentWorldIndex = game.LevelIDList.FindIndex(list => list.Contains(levelID));
+        game.Level = new Level(levelID, game.Player, game);
+        game.GameState = HyperbolicGame.State.Level;
+        return game.Level;
     }
 
     /// <summary>Play, then Enter on the selected level, then waits out the level's title card.</summary>

@@ -49,7 +49,7 @@ namespace Hyperbolic.Tests
                 Assert.Equal(1, game.CurrentWorldIndex);
                 game.Frames(50);
                 Assert.Equal("factory01", GameDriver.Prop<string>(game.Items()[0], "ID"));
-                game.Frames(80);
+                game.Frames(100);
                 game.Tap(Keys.Q);
                 Assert.Equal(0, game.CurrentWorldIndex);
 
@@ -137,22 +137,17 @@ namespace Hyperbolic.Tests
             {
                 HashSet<string> spriteTypes = new HashSet<string>();
                 HashSet<int> blocks = new HashSet<int>();
-                for (int world = 0; world < game.LevelIDList.Count; world++)
+                foreach (string id in game.LevelIDList.SelectMany(world => world))
                 {
-                    game.CurrentWorldIndex = world;
-                    foreach (string id in game.LevelIDList[world])
-                    {
-                        game.Level = new Level(id, game.Player, game);
-                        game.GameState = HyperbolicGame.State.Level;
-                        game.RunOneFrame();
-                        Assert.True(game.Level.sizeX >= 30 && game.Level.sizeY >= 17, id);
-                        Assert.Contains(game.Level.Sprites, sprite => sprite is GoalPoint);
-                        spriteTypes.UnionWith(game.Level.Sprites.Select(sprite => sprite.GetType().Name));
-                        foreach (ForegroundLayer layer in game.Level.ForegroundLayers)
-                            foreach (GameObject tile in layer.objects)
-                                if (tile != null)
-                                    blocks.Add(tile.OnTouch);
-                    }
+                    game.Open(id);
+                    game.RunOneFrame();
+                    Assert.True(game.Level.sizeX >= 30 && game.Level.sizeY >= 17, id);
+                    Assert.Contains(game.Level.Sprites, sprite => sprite is GoalPoint);
+                    spriteTypes.UnionWith(game.Level.Sprites.Select(sprite => sprite.GetType().Name));
+                    foreach (ForegroundLayer layer in game.Level.ForegroundLayers)
+                        foreach (GameObject tile in layer.objects)
+                            if (tile != null)
+                                blocks.Add(tile.OnTouch);
                 }
                 Assert.Subset(spriteTypes, new HashSet<string> { "Powerup", "MovingPlatform", "GoalPoint", "FallingBlock", "DeathCircle", "BounceBall", "HorizontalBall", "FireBlast", "Star", "ScantCoin" });
                 Assert.Subset(blocks, new HashSet<int> { Blocks.Death, Blocks.Bounce, Blocks.BoostLeft, Blocks.BoostRight, Blocks.Sticky });

@@ -48,5 +48,85 @@ namespace Hyperbolic.Tests
                 Assert.True(GameDriver.Field<float>(game.Level, "levelTimer") > 2000);
             }
         }
+
+        [Fact]
+        public void DeathRestartsTheAttemptAtTheStartWithTheSpritesBack()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                game.Hold(90, Keys.Right);
+                Assert.DoesNotContain(game.Level.Sprites, sprite => sprite is Star);
+                game.Player.Kill();
+                Assert.True(game.Player.Dead);
+                Assert.True(game.Level.levelRestarting);
+                game.Frames(40);
+                Assert.False(game.Player.Dead);
+                Assert.Equal(128, game.Player.Position.X);
+                Assert.Contains(game.Level.Sprites, sprite => sprite is Star);
+                Assert.Equal(2, GameDriver.Field<int>(game.Level, "attempts"));
+                Assert.Equal(1, game.Player.Stars);
+            }
+        }
+
+        [Fact]
+        public void EscapePausesAndResumes()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                game.Tap(Keys.Escape);
+                Assert.True(game.Level.Paused);
+                Vector2 position = game.Player.Position;
+                game.Hold(30, Keys.Right);
+                Assert.Equal(position, game.Player.Position);
+                game.Tap(Keys.Escape);
+                Assert.False(game.Level.Paused);
+            }
+        }
+
+        [Fact]
+        public void PauseRetryStartsANewAttempt()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                game.Hold(30, Keys.Right);
+                game.Tap(Keys.Escape);
+                game.Tap(Keys.Right);
+                game.Tap(Keys.Enter);
+                Assert.False(game.Level.Paused);
+                game.Frames(5);
+                Assert.Equal(128, game.Player.Position.X);
+                Assert.Equal(2, GameDriver.Field<int>(game.Level, "attempts"));
+            }
+        }
+
+        [Fact]
+        public void PauseQuitReturnsToTheLevelSelectionWithTheMenuSong()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                game.Tap(Keys.Escape);
+                game.Tap(Keys.Right);
+                game.Tap(Keys.Right);
+                game.Tap(Keys.Right);
+                game.Tap(Keys.Enter);
+                Assert.Equal(HyperbolicGame.State.LevelSelection, game.GameState);
+                Assert.Equal("Menu Melancholy", game.currentSongName);
+                Assert.True(game.TotalAttemps > 0);
+            }
+        }
+
+        [Fact]
+        public void LevelShaderGetsThePlayerPosition()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("city07"))
+            {
+                Assert.Equal("spotlight", game.Level.Shader);
+                game.Hold(20, Keys.Right);
+                Effect shader = game.Content.Load<Effect>("shaders");
+                Assert.Equal("spotlight", shader.CurrentTechnique.Name);
+                Vector2 expected = (game.Player.Position + game.Level.Camera.Position) / new Vector2(HyperbolicGame.Width, HyperbolicGame.Height);
+                Assert.Equal(expected, shader.Parameters["playerPosition"].GetValueVector2());
+            }
+        }
     }
 }
