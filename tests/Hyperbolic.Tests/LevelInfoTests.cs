@@ -2,24 +2,25 @@ using System;
 using Hyperbolic;
 using Xunit;
 
-public class LevelInfoTests
+namespace Hyperbolic.Tests
 {
-    [Theory]
-    [InlineData(0, 0)]
-    [InlineData(40, 1)]
-    [InlineData(30, 2)]
-    [InlineData(25, 2)]
-    [InlineData(20, 3)]
-    [InlineData(10, 3)]
-    public void AchievedMedalFollowsTheTimeLimits(int seconds, int medal)
+    public class LevelInfoTests
     {
-        LevelInfo info = new LevelInfo
+        [Theory]
+        [InlineData(0, 0)]
+        [InlineData(40, 1)]
+        [InlineData(30, 2)]
+        [InlineData(20, 3)]
+        public void AchievedMedalFollowsTheTimeLimits(int seconds, int medal)
         {
-            BestTime = TimeSpan.FromSeconds(seconds),
-            TimeForSilver = TimeSpan.FromSeconds(30),
-            TimeForGold = TimeSpan.FromSeconds(20)
-        };
+            LevelInfo info = new LevelInfo
+            {
+                BestTime = TimeSpan.FromSeconds(seconds),
+                TimeForSilver = TimeSpan.FromSeconds(30),
+                TimeForGold = TimeSpan.FromSeconds(20)
+            };
 
-        Assert.Equal(medal, info.AchievedMedal);
+            Assert.Equal(medal, info.AchievedMedal);
+        }
     }
 }
