@@ -26,14 +26,16 @@ namespace Hyperbolic
     }
 
     /// <summary>
-    /// The sides of Collision as an enum; Top is also Blocks.Passable, the value of an empty cell.
+    /// Values Level.GetCollision answers for cells off the level, read as Blocks values: Left is a
+    /// wall (Solid) beside the level, Top is an empty cell (Passable) above it, in it and just
+    /// below it, and Bottom is falling to death (Death) further below. Free is Collision.NONE, the
+    /// side Sprite.Collides answers when nothing touches.
     /// </summary>
     public enum CollisionSide
     {
         Free = Collision.NONE,
-        Top = Collision.TOP,
-        Bottom = Collision.BOTTOM,
-        Left = Collision.LEFT,
-        Right = Collision.RIGHT
+        Top = Blocks.Passable,
+        Bottom = Blocks.Death,
+        Left = Blocks.Solid
     }
 }

@@ -21,15 +21,15 @@ namespace Hyperbolic.Tests
             using (HyperbolicGame game = GameDriver.Start())
             {
                 Level level = game.Open("intro01");
-                Assert.Equal(Collision.LEFT, level.GetCollision(-1, 5));
-                Assert.Equal(Collision.LEFT, level.GetCollision(32, 5));
+                Assert.Equal(Blocks.Solid, level.GetCollision(-1, 5));
+                Assert.Equal(Blocks.Solid, level.GetCollision(32, 5));
                 Assert.Equal(Blocks.Passable, level.GetCollision(5, -1));
                 Assert.Equal(Blocks.Passable, level.GetCollision(5, 5));
                 Assert.Equal(Blocks.Solid, level.GetCollision(5, 16));
 
                 Assert.Equal(Blocks.Passable, level.GetCollision(5, 19));
                 Assert.False(game.Player.isFallingIntoDeath);
-                Assert.Equal(Collision.BOTTOM, level.GetCollision(5, 20));
+                Assert.Equal(Blocks.Death, level.GetCollision(5, 20));
                 Assert.True(game.Player.isFallingIntoDeath);
 
                 // Layer 0 answers first unless it is empty or passable; then the later layers do.

@@ -69,6 +69,39 @@ namespace Hyperbolic.Tests
         }
 
         [Fact]
+        public void TheLevelsLeftEdgeIsAWall()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                game.Hold(120, Keys.Left);
+                Assert.False(game.Player.Dead);
+                Assert.False(game.Level.levelRestarting);
+                Assert.InRange(game.Player.Rect.Left, 0, 10);
+                Assert.Equal(1, GameDriver.Field<int>(game.Level, "attempts"));
+            }
+        }
+
+        [Fact]
+        public void FallingIntoAnOpenPitKillsAndStartsANewAttempt()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                for (int x = 4; x < 9; x++)
+                    game.Level.ForegroundLayers[1].objects[x, 16] = null;
+                game.Hold(25, Keys.Right);
+                for (int frames = 0; !game.Player.Dead && frames < 300; frames++)
+                    game.RunOneFrame();
+                Assert.True(game.Player.Dead);
+                Assert.InRange(game.Player.Rect.Center.X, 4 * HyperbolicGame.Tilesize, 9 * HyperbolicGame.Tilesize);
+                Assert.True(game.Player.Position.Y > 17 * HyperbolicGame.Tilesize);
+                game.Frames(40);
+                Assert.False(game.Player.Dead);
+                Assert.Equal(128, game.Player.Position.X);
+                Assert.Equal(2, GameDriver.Field<int>(game.Level, "attempts"));
+            }
+        }
+
+        [Fact]
         public void EscapePausesAndResumes()
         {
             using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
