@@ -106,7 +106,7 @@ namespace Hyperbolic
         {
             for (int i = 0; i < letters.Length; i++)
             {
-                FontHelper.DrawStringWithOutline(spriteBatch, font, letters[i].ToString(), positionValues[i], Color.Black, color, 0, Vector2.Zero, scaleValues[i], SpriteEffects.None, 3f);
+                FontHelper.DrawStringWithOutline(spriteBatch, font, letters[i].ToString(), positionValues[i], Color.Black, color, rotationValues[i], Vector2.Zero, scaleValues[i], SpriteEffects.None, 3f);
             }
         }
     }

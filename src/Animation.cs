@@ -120,9 +120,9 @@ namespace Hyperbolic
                 if (Reverse)
                 {
                     currentFrame--;
-                    // Reverse wraps after frameCount * rowCount - 1 steps down from startFrame,
-                    // which needs frames below startFrame to exist.
-                    if (currentFrame <= startFrame - (frameCount * rowCount - 1))
+                    // Reverse wraps once past the last of frameCount * rowCount frames down from
+                    // startFrame, which needs frames below startFrame to exist.
+                    if (currentFrame < startFrame - (frameCount * rowCount - 1))
                     {
                         currentFrame = startFrame;
                         repeated = true;

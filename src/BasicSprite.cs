@@ -183,9 +183,9 @@ namespace Hyperbolic
                             jumpTime = 0;
                         }
 
-                        // isOnGround stays true for later tiles in the loop, so each further
-                        // overlapping tile also pushes the sprite vertically.
-                        if (isOnGround)
+                        // Only the tile underneath pushes the sprite up; a tile beside it only
+                        // pushes sideways below.
+                        if (sideCollision == Collision.BOTTOM)
                         {
                             position = new Vector2(position.X, position.Y + depth.Y);
                             rect = Rect;

@@ -8,11 +8,7 @@ namespace Hyperbolic
     /// </summary>
     public class BounceBall : BasicSprite
     {
-        /// <summary>
-        /// Never assigned here, so it stays 0 and the ball relaunches as soon as the cooldown check
-        /// runs.
-        /// </summary>
-        private float JUMP_COOLDOWN;
+        private float JUMP_COOLDOWN = 1.0f;
 
         private int bounceHeight;
         private float delay;

@@ -40,7 +40,7 @@ namespace Hyperbolic
 
         public override void Update(GameTime gameTime)
         {
-            // After three seconds the icon freezes, because base movement is no longer updated.
+            // After three seconds the icon stops bouncing and stays put until LeaveScreen sends it off.
             if (time < 3)
             {
                 base.Update(gameTime);
@@ -60,6 +60,10 @@ namespace Hyperbolic
                     // velocity of 200 gives a jump of -200 with a third argument of 0.08.
                     Jump(0, -velocity.Y, 0.0004f * velocity.Y);
                 }
+            }
+            else if (!Gravity)
+            {
+                base.Update(gameTime);
             }
         }
 

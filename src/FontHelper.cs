@@ -39,7 +39,7 @@ namespace Hyperbolic
                 float lineLength = font.MeasureString(strings[lineCount]).X * scale;
                 // A single word wider than lineWidth still goes on its own line and overflows the
                 // box.
-                if (lineLength + wordLength > lineWidth)
+                if (lineLength > 0 && lineLength + wordLength > lineWidth)
                 {
                     lineCount++;
                     strings.Add("");

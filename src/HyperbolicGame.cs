@@ -453,7 +453,7 @@ namespace Hyperbolic
 
                 // Normal level rendering
                 spriteBatch.Begin(
-                    transformMatrix: Level.Camera.GetMatrix());
+                    effect: level.Shader != null ? shader : null, transformMatrix: Level.Camera.GetMatrix());
                 
                 // Shader if it is set in the level file. Only pass it the player position
                 if (level.Shader != null)

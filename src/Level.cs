@@ -70,6 +70,7 @@ namespace Hyperbolic
         private FallingHUDObject medalHudObject;
 
         private int attempts;
+        private int savedAttempts;
         private float totalLevelTime;
 
         private float blendingSize;
@@ -96,6 +97,7 @@ namespace Hyperbolic
         private float inputTimer;
         private int selectedItemIndex;
         private KeyboardState previousKbState;
+        private GamePadState previousGpState;
         private Boolean enterPressed;
         private List<UIButton> pauseButtons;
         private List<UIButton> completedButtons;
@@ -168,8 +170,8 @@ namespace Hyperbolic
         public Boolean Paused
         {
             get { return paused; }
-            // Every assignment, whether pausing or resuming, pushes the current attempts and total
-            // time into the game totals and writes the savegame.
+            // Every assignment, whether pausing or resuming, pushes the attempts and time not yet
+            // counted into the game totals and writes the savegame.
             set
             {
                 paused = value;
@@ -727,8 +729,10 @@ namespace Hyperbolic
 
         private void SaveStats()
         {
-            game.TotalAttemps += attempts;
+            game.TotalAttemps += attempts - savedAttempts;
+            savedAttempts = attempts;
             game.TotalPlayTime += TimeSpan.FromMilliseconds(totalLevelTime);
+            totalLevelTime = 0;
 
             game.UpdateSavegame();
         }
@@ -795,10 +799,11 @@ namespace Hyperbolic
             if (Paused)
             {
                 inputTimer += gameTimeMilliseconds;
-                // A held Left or Right repeats every INPUT_INTERVAL, which is 250 ms. A fresh
-                // press is read on the next frame.
+                // A held Left or Right (keyboard or D-pad) repeats every INPUT_INTERVAL, which is
+                // 250 ms. A fresh press is read on the next frame.
                 if (inputTimer > INPUT_INTERVAL
-                    || (!previousKbState.IsKeyDown(Keys.Left) && !previousKbState.IsKeyDown(Keys.Right)))
+                    || (!previousKbState.IsKeyDown(Keys.Left) && !previousKbState.IsKeyDown(Keys.Right)
+                        && !previousGpState.IsButtonDown(Buttons.DPadLeft) && !previousGpState.IsButtonDown(Buttons.DPadRight)))
                 {
                     inputTimer = 0;
                     KeyboardState kbState = Keyboard.GetState();
@@ -830,9 +835,9 @@ namespace Hyperbolic
 
                     // confirm selection
                     enterPressed = kbState.IsKeyDown(Keys.Enter) || gpState.IsButtonDown(Buttons.A);
-                    // Enter is edge-detected against the previous keyboard state, so holding Enter
+                    // Enter and A are edge-detected against the previous read, so holding either
                     // confirms only once.
-                    if (enterPressed && !previousKbState.IsKeyDown(Keys.Enter))
+                    if (enterPressed && !previousKbState.IsKeyDown(Keys.Enter) && !previousGpState.IsButtonDown(Buttons.A))
                     {
                         game.PlaySound("menu_enter", 0.5f);
                         UIButton selectedButton = pauseButtons[selectedItemIndex];
@@ -859,6 +864,7 @@ namespace Hyperbolic
                     }
 
                     previousKbState = kbState;
+                    previousGpState = gpState;
                 }
 
                 foreach (UIButton button in pauseButtons)
@@ -901,7 +907,8 @@ namespace Hyperbolic
                 {
                     inputTimer += (float) gameTime.ElapsedGameTime.TotalMilliseconds;
                     if (inputTimer > INPUT_INTERVAL
-                        || (!previousKbState.IsKeyDown(Keys.Left) && !previousKbState.IsKeyDown(Keys.Right)))
+                        || (!previousKbState.IsKeyDown(Keys.Left) && !previousKbState.IsKeyDown(Keys.Right)
+                            && !previousGpState.IsButtonDown(Buttons.DPadLeft) && !previousGpState.IsButtonDown(Buttons.DPadRight)))
                     {
                         inputTimer = 0;
                         KeyboardState kbState = Keyboard.GetState();
@@ -934,7 +941,7 @@ namespace Hyperbolic
 
                         // confirm selection
                         enterPressed = kbState.IsKeyDown(Keys.Enter) || gpState.IsButtonDown(Buttons.A);
-                        if (enterPressed && !previousKbState.IsKeyDown(Keys.Enter))
+                        if (enterPressed && !previousKbState.IsKeyDown(Keys.Enter) && !previousGpState.IsButtonDown(Buttons.A))
                         {
                             game.PlaySound("menu_enter", 0.5f);
                             UIButton selectedButton = completedButtons[selectedItemIndex];
@@ -962,6 +969,9 @@ namespace Hyperbolic
                             else if (selectedButton == buttonCompletedRetry)
                             {
                                 LevelEnding = false;
+                                // Finish already counted this attempt's time.
+                                levelTimer = 0;
+                                levelEndingTimer = 0;
                                 Retry();
                             }
                             else if (selectedButton == buttonCompletedQuit)
@@ -976,6 +986,7 @@ namespace Hyperbolic
                         }
 
                         previousKbState = kbState;
+                        previousGpState = gpState;
                     }
 
                     foreach (UIButton button in completedButtons)
@@ -1024,6 +1035,7 @@ namespace Hyperbolic
                 if (sprite is ICollectable && ((ICollectable)sprite).Collected)
                 {
                     sprites.Remove(sprite);
+                    i--;
                 }
             }
 

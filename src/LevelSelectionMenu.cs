@@ -511,11 +511,10 @@ namespace Hyperbolic
                 for (int i = 0; i < levelItems.Count; i++)
                 {
                     LevelItem item = levelItems[i];
-                    // Slide-in stops once X reaches the target but may overshoot by up to one
-                    // frame's step, since it isn't clamped. Items with index above 14 don't start
-                    // before the 1.5 s cutoff.
+                    // Slide-in stops at the target X. Items with index above 14 don't start before
+                    // the 1.5 s cutoff.
                     if (fadeInTimer > i * 0.1 && item.Position.X > item.TargetPosition.X)
-                        item.Position = new Vector2(item.Position.X - seconds * 3000, item.Position.Y);
+                        item.Position = new Vector2(Math.Max(item.Position.X - seconds * 3000, item.TargetPosition.X), item.Position.Y);
                 }
 
                 if (fadeInTimer > 1.5f)

@@ -47,6 +47,7 @@ namespace Hyperbolic
         private float inputTimer;
         private int selectedItemIndex;
         private KeyboardState previousKbState;
+        private GamePadState previousGpState;
         private bool enterPressed;
 
         public Vector2 SelectedItemPosition
@@ -90,11 +91,13 @@ namespace Hyperbolic
         {
             inputTimer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
-            // Input is read at once if no arrow was held at the last read, so a fresh press reacts
-            // immediately. While an arrow stays held, reads repeat every 250 ms.
+            // Input is read at once if no arrow or D-pad direction was held at the last read, so a
+            // fresh press reacts immediately. While one stays held, reads repeat every 250 ms.
             if (inputTimer > INPUT_INTERVAL || 
                 (!previousKbState.IsKeyDown(Keys.Left) &&
-                !previousKbState.IsKeyDown(Keys.Right))) {
+                !previousKbState.IsKeyDown(Keys.Right) &&
+                !previousGpState.IsButtonDown(Buttons.DPadLeft) &&
+                !previousGpState.IsButtonDown(Buttons.DPadRight))) {
 
                 // Reset on every read, arrow or not, so the interval counts from the last read.
                 inputTimer = 0.0f;
@@ -141,9 +144,9 @@ namespace Hyperbolic
                 enterPressed = kbState.IsKeyDown(Keys.Enter) ||
                                   gpState.IsButtonDown(Buttons.A);
 
-                // Acts only on the read where Enter goes down, so holding Enter does not repeat
-                // the action.
-                if (enterPressed && !previousKbState.IsKeyDown(Keys.Enter))
+                // Acts only on the read where Enter or A goes down, so holding either does not
+                // repeat the action.
+                if (enterPressed && !previousKbState.IsKeyDown(Keys.Enter) && !previousGpState.IsButtonDown(Buttons.A))
                 {
                     game.PlaySound("menu_enter", 1.0f);
                     UIButton currItem = menuItems[selectedItemIndex];
@@ -188,6 +191,7 @@ namespace Hyperbolic
                 // Saved only when the gate above opened, so it is the state from the last read,
                 // not the last frame.
                 previousKbState = kbState;
+                previousGpState = gpState;
             }
 
  

@@ -429,12 +429,16 @@ namespace Hyperbolic
                                 jumpTime = 0;
                                 jumpLaunchVelocity = JUMP_LAUNCH_VELOCITY;
                                 maxJumpTime = MAX_JUMP_TIME;
+                                if (level.LevelID == "space01")
+                                {
+                                    jumpLaunchVelocity = -1600;
+                                    maxJumpTime = 1.2f;
+                                }
                                 isBouncing = false;
                             }
-                            if (isOnGround)
+                            if (collision != 1 && tileCollision == Level.COLLISION_BOTTOM)
                             {
-                                // Snaps the player up by the vertical overlap. Once isOnGround is
-                                // true this also runs for later tiles in the loop.
+                                // Snaps the player up by the vertical overlap of the tile underneath.
                                 position = new Vector2(position.X, position.Y + intersectionDepth.Y);
                                 bounds = this.Rect;
                             }

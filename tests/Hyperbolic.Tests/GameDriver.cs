@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
 using Hyperbolic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -20,6 +22,52 @@ namespace Hyperbolic.Tests
     public static class GameDriver
     {
         static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+
+        /// <summary>The virtual pad's buttons, as ConnectPad maps them.</summary>
+        public const int PadA = 0, PadLeft = 13, PadRight = 14;
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int AttachVirtual(int type, int axes, int buttons, int hats);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate Guid DeviceGuid(int index);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate void GuidString(Guid guid, byte[] text, int size);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int AddMapping([MarshalAs(UnmanagedType.LPUTF8Str)] string mapping);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate IntPtr OpenJoystick(int index);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int SetVirtualButton(IntPtr joystick, int button, byte value);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate void UpdateJoysticks();
+
+        /// <summary>A function of the SDL library that MonoGame itself has loaded.</summary>
+        static T Sdl<T>(string name)
+        {
+            IntPtr library = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null);
+            return Marshal.GetDelegateForFunctionPointer<T>(NativeLibrary.GetExport(library, name));
+        }
+
+        /// <summary>Plugs a virtual SDL game controller into the running game as player one's pad.</summary>
+        public static IntPtr ConnectPad(this HyperbolicGame game)
+        {
+            int index = Sdl<AttachVirtual>("SDL_JoystickAttachVirtual")(2, 0, 15, 0);
+            byte[] guid = new byte[33];
+            Sdl<GuidString>("SDL_JoystickGetGUIDString")(Sdl<DeviceGuid>("SDL_JoystickGetDeviceGUID")(index), guid, guid.Length);
+            Sdl<AddMapping>("SDL_GameControllerAddMapping")(Encoding.ASCII.GetString(guid, 0, 32) + ",Virtual pad,a:b0,dpleft:b13,dpright:b14,platform:Linux,");
+            // MonoGame opens a pad when its event loop sees it arrive, and RunOneFrame runs no event loop.
+            typeof(GamePad).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { index });
+            return Sdl<OpenJoystick>("SDL_JoystickOpen")(index);
+        }
+
+        static void PressPad(IntPtr pad, params int[] buttons)
+        {
+            for (int button = 0; button < 15; button++)
+                Sdl<SetVirtualButton>("SDL_JoystickSetVirtualButton")(pad, button, (byte)(Array.IndexOf(buttons, button) >= 0 ? 1 : 0));
+            Sdl<UpdateJoysticks>("SDL_JoystickUpdate")();
+        }
+
+        /// <summary>Holds the pad buttons for the frames, then lets the menus' repeat interval pass.</summary>
+        public static void HoldPad(this HyperbolicGame game, IntPtr pad, int frames, params int[] buttons)
+        {
+            PressPad(pad, buttons);
+            game.Frames(frames);
+            PressPad(pad);
+            game.Frames(16);
+        }
 
         public static string NewSaveDir()
         {

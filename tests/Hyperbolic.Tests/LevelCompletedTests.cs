@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Hyperbolic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -11,6 +13,23 @@ namespace Hyperbolic.Tests
         static void TouchGoal(HyperbolicGame game)
         {
             game.Touch(game.Level.Sprites.OfType<GoalPoint>().First());
+        }
+
+        static Color[] Picture(HyperbolicGame game, Sprite sprite)
+        {
+            using (RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, HyperbolicGame.Width, HyperbolicGame.Height))
+            using (SpriteBatch batch = new SpriteBatch(game.GraphicsDevice))
+            {
+                game.GraphicsDevice.SetRenderTarget(target);
+                game.GraphicsDevice.Clear(Color.Transparent);
+                batch.Begin();
+                sprite.Draw(batch);
+                batch.End();
+                game.GraphicsDevice.SetRenderTarget(null);
+                Color[] pixels = new Color[target.Width * target.Height];
+                target.GetData(pixels);
+                return pixels;
+            }
         }
 
         [Fact]
@@ -29,6 +48,12 @@ namespace Hyperbolic.Tests
                 Assert.Equal("city02", game.CurrentLevelID);
 
                 game.Frames(130);
+                // The placed letters of LEVEL COMPLETED wobble.
+                AnimatedFont title = GameDriver.Field<AnimatedFont>(game.Level, "levelCompletedAnimatedFont");
+                Color[] wobbling = Picture(game, title);
+                Array.Clear(GameDriver.Field<float[]>(title, "rotationValues"));
+                Assert.False(wobbling.SequenceEqual(Picture(game, title)));
+
                 game.Tap(Keys.Enter);
                 Assert.Equal("city02", game.Level.LevelID);
             }

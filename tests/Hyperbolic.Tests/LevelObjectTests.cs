@@ -125,6 +125,16 @@ namespace Hyperbolic.Tests
                 Assert.True(highest < 960 - 128);
                 Assert.True(horizontalBall.Position.X < x - 64);
                 Assert.Equal(960, horizontalBall.Rect.Y);
+
+                // Back on the floor, the bounce ball waits a second before it jumps again.
+                int resting = 0;
+                for (int i = 0; i < 90; i++)
+                {
+                    game.RunOneFrame();
+                    if (bounceBall.Position.Y == 960)
+                        resting++;
+                }
+                Assert.InRange(resting, 55, 65);
             }
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Hyperbolic;
 using Microsoft.Xna.Framework;
@@ -41,6 +42,21 @@ namespace Hyperbolic.Tests
                 for (int i = 0; i < 5; i++)
                     game.Tap(Keys.Left);
                 Assert.Equal(new Vector2(350, 50), game.Menu.SelectedItemPosition);
+            }
+        }
+
+        [Fact]
+        public void HeldPadButtonsActOnce()
+        {
+            using (HyperbolicGame game = GameDriver.Start())
+            {
+                game.Tap(Keys.Left);
+                game.Tap(Keys.Left);
+                IntPtr pad = game.ConnectPad();
+                game.HoldPad(pad, 10, GameDriver.PadA);
+                Assert.False(game.PlayMusic);
+                game.HoldPad(pad, 10, GameDriver.PadRight);
+                Assert.Equal(new Vector2(350, 210), game.Menu.SelectedItemPosition);
             }
         }
 

@@ -78,6 +78,15 @@ namespace Hyperbolic.Tests
                 Assert.False(game.Level.levelRestarting);
                 Assert.InRange(game.Player.Rect.Left, 0, 10);
                 Assert.Equal(1, GameDriver.Field<int>(game.Level, "attempts"));
+
+                // Carried into the wall by a platform, the player keeps its height.
+                for (int i = 0; i < 3; i++)
+                {
+                    game.Player.Standing = true;
+                    game.Player.Position -= new Vector2(20, 0);
+                    game.RunOneFrame();
+                    Assert.Equal(887, game.Player.Position.Y);
+                }
             }
         }
 
@@ -123,12 +132,32 @@ namespace Hyperbolic.Tests
             {
                 game.Hold(30, Keys.Right);
                 game.Tap(Keys.Escape);
-                game.Tap(Keys.Right);
+                game.HoldPad(game.ConnectPad(), 10, GameDriver.PadRight);
                 game.Tap(Keys.Enter);
                 Assert.False(game.Level.Paused);
                 game.Frames(5);
                 Assert.Equal(128, game.Player.Position.X);
                 Assert.Equal(2, GameDriver.Field<int>(game.Level, "attempts"));
+            }
+        }
+
+        [Fact]
+        public void PausingAgainAddsNothingMoreToTheTotals()
+        {
+            using (HyperbolicGame game = GameDriver.StartLevel("intro01"))
+            {
+                game.Hold(30, Keys.Right);
+                game.Player.Kill();
+                game.Frames(40);
+                game.Tap(Keys.Escape);
+                Assert.Equal(2, game.TotalAttemps);
+                TimeSpan time = game.TotalPlayTime;
+                Assert.True(time > TimeSpan.Zero);
+                game.Tap(Keys.Escape);
+                game.Tap(Keys.Escape);
+                game.Tap(Keys.Escape);
+                Assert.Equal(2, game.TotalAttemps);
+                Assert.Equal(time, game.TotalPlayTime);
             }
         }
 
