@@ -24,7 +24,7 @@ namespace Hyperbolic.Tests
         static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
 
         /// <summary>The virtual pad's buttons, as ConnectPad maps them.</summary>
-        public const int PadA = 0, PadLeft = 13, PadRight = 14;
+        public const int PadA = 0, PadRight = 14;
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate int AttachVirtual(int type, int axes, int buttons, int hats);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate Guid DeviceGuid(int index);
@@ -47,7 +47,7 @@ namespace Hyperbolic.Tests
             int index = Sdl<AttachVirtual>("SDL_JoystickAttachVirtual")(2, 0, 15, 0);
             byte[] guid = new byte[33];
             Sdl<GuidString>("SDL_JoystickGetGUIDString")(Sdl<DeviceGuid>("SDL_JoystickGetDeviceGUID")(index), guid, guid.Length);
-            Sdl<AddMapping>("SDL_GameControllerAddMapping")(Encoding.ASCII.GetString(guid, 0, 32) + ",Virtual pad,a:b0,dpleft:b13,dpright:b14,platform:Linux,");
+            Sdl<AddMapping>("SDL_GameControllerAddMapping")(Encoding.ASCII.GetString(guid, 0, 32) + ",Virtual pad,a:b0,dpright:b14,platform:Linux,");
             // MonoGame opens a pad when its event loop sees it arrive, and RunOneFrame runs no event loop.
             typeof(GamePad).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { index });
             return Sdl<OpenJoystick>("SDL_JoystickOpen")(index);
