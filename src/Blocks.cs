@@ -39,9 +39,9 @@ namespace Hyperbolic
                 case Blocks.Death:
                     // This reads the horizontal depth; a hit only kills past 3 pixels, so a graze
                     // is survived.
-                    float absDepthY = Math.Abs(depth.X);
+                    float absDepthX = Math.Abs(depth.X);
 
-                    if (absDepthY > 3)
+                    if (absDepthX > 3)
                     {
                         player.Kill();
                     }

@@ -522,21 +522,20 @@ namespace Hyperbolic
                         sprites.Add(new FallingBlock(position, this));
                         break;
                     case "DeathCircle":
-                        // Optional child nodes fall back to these defaults. The "distance" node is
-                        // stored in angle.
-                        int angle = 4;
+                        // Optional child nodes fall back to these defaults.
+                        int distanceBlocks = 4;
                         bool counterClockWise = false;
                         XmlNode distance = node.SelectSingleNode("distance");
                         XmlNode ccw = node.SelectSingleNode("ccw");
                         if (distance != null)
                         {
-                            angle = int.Parse(distance.InnerText);
+                            distanceBlocks = int.Parse(distance.InnerText);
                         }
                         if (ccw != null)
                         {
                             counterClockWise = bool.Parse(ccw.InnerText);
                         }
-                        sprites.Add(new DeathCircle(position, angle, counterClockWise, this));
+                        sprites.Add(new DeathCircle(position, distanceBlocks, counterClockWise, this));
                         break;
                     case "BounceBall":
                         sprites.Add(new BounceBall(position, this));

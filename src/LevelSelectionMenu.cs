@@ -323,11 +323,8 @@ namespace Hyperbolic
             }
 
             int startY = 230;
-            int itemY = 160;
-            int itemX = 40;
-
-            int itemWidth = 580;
-            int itemHeight = 50;
+            int rowGap = 40;
+            int columnGap = 50;
 
             levelItems.Clear();
             List<string> levelIDs = game.LevelIDList[worldIndex];
@@ -337,8 +334,8 @@ namespace Hyperbolic
             {
                 levelItems.Add(
                     new LevelItem(new Vector2(
-                        50 + ((itemWidth + itemHeight) * (i / ITEMS_PER_COLUMN)),
-                        startY + ((itemY + itemX) * (i % ITEMS_PER_COLUMN))),
+                        50 + ((LevelItem.Width + columnGap) * (i / ITEMS_PER_COLUMN)),
+                        startY + ((LevelItem.Height + rowGap) * (i % ITEMS_PER_COLUMN))),
                         levelIDs[i], 
                         i + 1,
                         this));
