@@ -29,7 +29,7 @@ namespace Hyperbolic
         /// </summary>
         public override void OnPlayerCollision(int collision, Player player)
         {
-            if (collision == 1 && player.velocity.Y > 0)
+            if (collision == Collision.TOP && player.velocity.Y > 0)
             {
                 // Snaps the player onto the block's top edge so they rest on it instead of sinking
                 // in.

@@ -47,13 +47,13 @@ namespace Hyperbolic
         }
 
         /// <summary>
-        /// Only collision 1 is handled: the player is set so its bottom rests on the platform top,
-        /// and it is carried on the next Update.
+        /// Only a Collision.TOP contact is handled: the player is set so its bottom rests on the
+        /// platform top, and it is carried on the next Update.
         /// </summary>
         public override void OnPlayerCollision(int collision, Player player)
         {
   
-                if (collision == 1)
+                if (collision == Collision.TOP)
                 {
                 player.Position = new Vector2(player.Position.X,
                             position.Y - player.Rect.Height );

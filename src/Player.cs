@@ -392,8 +392,8 @@ namespace Hyperbolic
                     // If this tile is collidable,
                     int collision = level.GetCollision(x, y);
 
-                    // A collision value of 1 is skipped entirely and is never resolved.
-                    if (collision != 1)
+                    // A Passable tile is skipped entirely and is never resolved.
+                    if (collision != Blocks.Passable)
                     {
                         // Determine the tile's bounds and the collision depth of both rectangles.
                         Rectangle tileBounds = new Rectangle(x * HyperbolicGame.Tilesize,
@@ -404,7 +404,7 @@ namespace Hyperbolic
 
                         int tileCollision = Collides(tileBounds);
 
-                        if (collision != Level.COLLISION_EMPTY)
+                        if (collision != Blocks.Solid)
                         {
                             // Special blocks may react and return a changed collision value, which
                             // the resolution below then uses.
@@ -418,11 +418,11 @@ namespace Hyperbolic
 
                             // Resolve the collision along the shallow axis.
                             
-                            if (collision != 1 && tileCollision == Level.COLLISION_BOTTOM)
+                            if (collision != Blocks.Passable && tileCollision == Level.COLLISION_BOTTOM)
                                 isOnGround = true;
                             // Head hit on a ceiling: push the player down and cancel the jump. The
                             // absDepthX > 9 check ignores corners that only overlap slightly.
-                            if (tileCollision == Level.COLLISION_TOP && collision == Level.COLLISION_EMPTY && absDepthX > 9)
+                            if (tileCollision == Level.COLLISION_TOP && collision == Blocks.Solid && absDepthX > 9)
                             {
                                 position = new Vector2(position.X, position.Y + intersectionDepth.Y);
                                 bounds = this.Rect;
@@ -436,15 +436,15 @@ namespace Hyperbolic
                                 }
                                 isBouncing = false;
                             }
-                            if (collision != 1 && tileCollision == Level.COLLISION_BOTTOM)
+                            if (collision != Blocks.Passable && tileCollision == Level.COLLISION_BOTTOM)
                             {
                                 // Snaps the player up by the vertical overlap of the tile underneath.
                                 position = new Vector2(position.X, position.Y + intersectionDepth.Y);
                                 bounds = this.Rect;
                             }
-                            // Side pushes only apply to plain collisions; a wall hit also resets
-                            // the built-up acceleration.
-                            if (collision == Level.COLLISION_EMPTY)
+                            // Side pushes only apply to Solid tiles; a wall hit also resets the
+                            // built-up acceleration.
+                            if (collision == Blocks.Solid)
                             {
                                 if (tileCollision == Level.COLLISION_LEFT || tileCollision == Level.COLLISION_RIGHT)
                                 {
