@@ -482,7 +482,7 @@ namespace Hyperbolic
 
                 GraphicsDevice.SetRenderTarget(null);
                 
-                // Draw renderTarget (world) on screenspez.
+                // Draw renderTarget (world) on screen.
                 spriteBatch.Begin(SpriteSortMode.Immediate);
                 
                 // Only this level is presented flipped vertically.

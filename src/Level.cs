@@ -882,12 +882,6 @@ namespace Hyperbolic
                 return;
             }
 
-            var offsetX = (int)Math.Abs(Camera.Position.X);
-            var offsetY = (int)Math.Abs(Camera.Position.Y);
-
-            var firstTileX = offsetX / HyperbolicGame.DrawingTilesize;
-            var firstTileY = offsetY / HyperbolicGame.DrawingTilesize;
-
             player.Update(gameTime);
 
             // Completed-screen timeline in seconds: the medal starts falling after 1, the buttons
@@ -1168,7 +1162,7 @@ namespace Hyperbolic
                         // The tile index is read row by row in a 64-pixel tileset grid. With a
                         // 256-pixel-wide sheet there are 4 columns, so tile 13 comes from (64,
                         // 192).
-                        spriteBatch.Draw(tilesetTexture, new Rectangle((i * 64), (j * 64), 64, 64), new Rectangle((int)((int)(tile.Tile % (int)(tilesetTexture.Width / 64)) * 64), (int)((int)(tile.Tile / (int)(tilesetTexture.Width / 64)) * 64), 64, 64), Color.White, 0, new Vector2(0.0f, 0.0f), SpriteEffects.None, 0);
+                        spriteBatch.Draw(tilesetTexture, new Rectangle(i * HyperbolicGame.DrawingTilesize, j * HyperbolicGame.DrawingTilesize, HyperbolicGame.DrawingTilesize, HyperbolicGame.DrawingTilesize), new Rectangle(tile.Tile % (tilesetTexture.Width / 64) * 64, tile.Tile / (tilesetTexture.Width / 64) * 64, 64, 64), Color.White, 0, new Vector2(0.0f, 0.0f), SpriteEffects.None, 0);
                     }
                 }
             }

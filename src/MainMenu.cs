@@ -66,7 +66,7 @@ namespace Hyperbolic
             movingBackgroundTexture2 = game.Content.Load<Texture2D>("Textures/Backgrounds/skyscrapers2");
 
 
-            playButton = new UIButton(game.Content.Load<Texture2D>("Textures/UI/button_play"), (600), 50, (650), 350);
+            playButton = new UIButton(game.Content.Load<Texture2D>("Textures/UI/button_play"), 600, 50, 650, 350);
             
             musicButton = new UIButton(game.Content.Load<Texture2D>("Textures/UI/button_music"), 350, 50, 150, 150);
             sfxButton = new UIButton(game.Content.Load<Texture2D>("Textures/UI/button_sfx"), 350, 210, 150, 150);

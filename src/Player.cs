@@ -544,8 +544,6 @@ namespace Hyperbolic
 
         void UpdateAnimations(GameTime gameTime)
         {
-            bool updateAnim = true;
-
             if (velocity.X != 0.0f || velocity.Y != 0.0f)
             {
                 if (velocity.Y < 0)
@@ -570,11 +568,7 @@ namespace Hyperbolic
             {
                 animation = duckAnimation;
             }
-            if (updateAnim)
-            {
-                UpdateAnimation(gameTime);
-
-            }
+            UpdateAnimation(gameTime);
         }
 
         public void Bounce()

@@ -53,7 +53,7 @@ namespace HyperNew.ParticleEngine
             var origin = new Vector2(Texture.Width / 2, Texture.Height / 2);
 
             // Fades from 0.3 to 0 as TTL runs out. For example, at half of TTL the factor is 0.15.
-            spriteBatch.Draw(Texture, Position, sourceRectangle, Color*((float)TTL/(float)startTime)*0.3f,
+            spriteBatch.Draw(Texture, Position, sourceRectangle, Color*((float)TTL/startTime)*0.3f,
                 Angle, origin, Size, SpriteEffects.None, 0f);
 
         }
